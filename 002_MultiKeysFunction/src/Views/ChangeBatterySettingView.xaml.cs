@@ -56,6 +56,40 @@ public partial class ChangeBatterySettingView : UserControl
         e.Handled = true;
     }
 
+    private void TextBox_PreviewKeyDown(object sender, KeyEventArgs e)
+    {
+        e.Handled = true;
+        var textBox = (TextBox)sender;
+        var key = textBox == txtKey1 ? "Key1" : "Key2";
+        // With Alt held, WPF gives the pressed key in SystemKey.
+        var pressedKey = e.Key == Key.System ? e.SystemKey : e.Key;
+        if (key == "Key2" && (pressedKey == Key.Back || pressedKey == Key.Delete))
+        {
+            textBox.Text = "";
+            SaveConfig(key, "", 0);
+            return;
+        }
+        if (pressedKey is Key.LeftCtrl or Key.RightCtrl or Key.LeftAlt or Key.RightAlt or Key.LeftShift or Key.RightShift)
+            return;
+
+        var shortcutKey = "";
+        if (Keyboard.Modifiers.HasFlag(ModifierKeys.Control))
+            shortcutKey += "Control + ";
+        if (Keyboard.Modifiers.HasFlag(ModifierKeys.Alt))
+            shortcutKey += "Alt + ";
+        if (Keyboard.Modifiers.HasFlag(ModifierKeys.Shift))
+            shortcutKey += "Shift + ";
+        shortcutKey += pressedKey;
+
+        if (IsShortcutKeyExists(shortcutKey))
+        {
+            MessageBox.Show($"{shortcutKey} is already used.");
+            return;
+        }
+        textBox.Text = shortcutKey;
+        SaveConfig(key, shortcutKey, _scanCode);
+    }
+
     #endregion
 
     private bool IsShortcutKeyExists(string shortcutKey)
