@@ -24,7 +24,7 @@ namespace MultiKeysFunction
         {
             // GetAsync already throws ApiException on any non-success status, so GetResultAsync
             // here only ever parses a success body.
-            var result = await GetAsync("/api/Upgrade/check-version?custNo=" + custNo + "&version=" + version);
+            var result = await GetAsync("/api/Upgrade/check-version?custNo=" + HttpUtility.UrlEncode(custNo) + "&version=" + HttpUtility.UrlEncode(version));
             return await GetResultAsync<VersionDto>(result);
 
         }
@@ -72,7 +72,7 @@ namespace MultiKeysFunction
             }
             else
             {
-                throw new ApiException(JsonConvert.DeserializeObject<RemoteServiceErrorResponse>(content).Error);
+                throw new ApiException(JsonConvert.DeserializeObject<RemoteServiceErrorResponse>(content)?.Error);
             }
             return model;
         }
@@ -82,7 +82,7 @@ namespace MultiKeysFunction
             var content = await resp.Content.ReadAsStringAsync();
             if (!resp.IsSuccessStatusCode)
             {
-                throw new ApiException(JsonConvert.DeserializeObject<RemoteServiceErrorResponse>(content).Error);
+                throw new ApiException(JsonConvert.DeserializeObject<RemoteServiceErrorResponse>(content)?.Error);
             }
             // Returns the raw body text, without deserializing it.
             return content;
@@ -92,7 +92,7 @@ namespace MultiKeysFunction
             var content = await resp.Content.ReadAsStreamAsync();
             if (!resp.IsSuccessStatusCode)
             {
-                throw new ApiException(JsonConvert.DeserializeObject<RemoteServiceErrorResponse>("666").Error);
+                throw new ApiException(JsonConvert.DeserializeObject<RemoteServiceErrorResponse>(await resp.Content.ReadAsStringAsync())?.Error);
             }
             return content;
         }

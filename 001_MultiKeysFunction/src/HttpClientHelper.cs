@@ -55,7 +55,7 @@ namespace MultiKeysFunction
             if (!result.IsSuccessStatusCode)
             {
                 var content = await result.Content.ReadAsStringAsync();
-                throw new ApiException(JsonConvert.DeserializeObject<RemoteServiceErrorResponse>(content).Error);
+                throw new ApiException(JsonConvert.DeserializeObject<RemoteServiceErrorResponse>(content)?.Error);
             }
             return result;
         }
@@ -76,7 +76,7 @@ namespace MultiKeysFunction
             if (!result.IsSuccessStatusCode)
             {
                 var err = await result.Content.ReadAsStringAsync();
-                throw new ApiException(JsonConvert.DeserializeObject<RemoteServiceErrorResponse>(err).Error);
+                throw new ApiException(JsonConvert.DeserializeObject<RemoteServiceErrorResponse>(err)?.Error);
             }
             return result;
         }
@@ -97,7 +97,7 @@ namespace MultiKeysFunction
             if (!response.IsSuccessStatusCode)
             {
                 var err = await response.Content.ReadAsStringAsync();
-                throw new ApiException(JsonConvert.DeserializeObject<RemoteServiceErrorResponse>(err).Error);
+                throw new ApiException(JsonConvert.DeserializeObject<RemoteServiceErrorResponse>(err)?.Error);
             }
             return response;
         }
@@ -117,7 +117,7 @@ namespace MultiKeysFunction
             if (!result.IsSuccessStatusCode)
             {
                 var err = await result.Content.ReadAsStringAsync();
-                throw new ApiException(JsonConvert.DeserializeObject<RemoteServiceErrorResponse>(err).Error);
+                throw new ApiException(JsonConvert.DeserializeObject<RemoteServiceErrorResponse>(err)?.Error);
             }
             return result;
         }
@@ -135,7 +135,7 @@ namespace MultiKeysFunction
             if (!result.IsSuccessStatusCode)
             {
                 var err = await result.Content.ReadAsStringAsync();
-                throw new ApiException(JsonConvert.DeserializeObject<RemoteServiceErrorResponse>(err).Error);
+                throw new ApiException(JsonConvert.DeserializeObject<RemoteServiceErrorResponse>(err)?.Error);
             }
             return result;
         }
@@ -221,7 +221,7 @@ namespace MultiKeysFunction
                     // Dates use a fixed pattern, and the space in it is escaped to %20 below.
                     jTokenValue = jToken.Value<DateTime>().ToString("yyyy-MM-dd HH:mm:ss");
                 }
-                queryStrList.Add(jToken.Path + "=" + Uri.EscapeUriString(jTokenValue));
+                queryStrList.Add(jToken.Path + "=" + Uri.EscapeDataString(jTokenValue));
             }
         }
     }

@@ -21,7 +21,6 @@ public partial class App : Application
 
         // Set before MainWindow is made: ChangeBatterySettingView reads it in its constructor.
         DISource.ServiceProvider = abpApplication.ServiceProvider;
-        DISource.Resolver = (type, key, name) => abpApplication.ServiceProvider.GetService(type);
 
         MainWindow = abpApplication.ServiceProvider.GetRequiredService<MainWindow>();
         MainWindow.Show();

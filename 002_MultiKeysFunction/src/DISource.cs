@@ -26,11 +26,11 @@ public class DISource : MarkupExtension
     public string Name { get; set; }
 
     /// <summary>
-    /// Ignores the markup service provider and the static ServiceProvider; with no Resolver set,
-    /// the markup value is null.
+    /// Ignores the markup service provider: Type comes from the static ServiceProvider, and
+    /// Resolver is asked only when that gives null.
     /// </summary>
     public override object ProvideValue(IServiceProvider serviceProvider)
     {
-        return Resolver?.Invoke(Type, Key, Name);
+        return ServiceProvider.GetService(Type) ?? Resolver?.Invoke(Type, Key, Name);
     }
 }

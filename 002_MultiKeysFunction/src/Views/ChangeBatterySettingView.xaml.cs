@@ -28,6 +28,7 @@ public partial class ChangeBatterySettingView : UserControl
     {
         InitializeComponent();
         Loaded += ChangeBatterySettingView_Loaded;
+        Unloaded += (s, e) => GlobalKeyHook.Singleton.OnKeyDown -= Singleton_OnKeyDown;
         // The static ServiceProvider must be set before this view is built, or this throws.
         _keyboardHookerOptions = DISource.ServiceProvider.GetRequiredService<IOptions<KeyboardHookerOptions>>().Value;
         LoadKeyConfig();
@@ -172,13 +173,15 @@ public partial class ChangeBatterySettingView : UserControl
             txtKey1.Text = kvp.Value.Config[0].DisplayText;
             if (kvp.Value.Config.Count == 2)
                 txtKey2.Text = kvp.Value.Config[1].DisplayText;
+            else
+                txtKey2.Text = "";
         }
     }
 
     private void Reset_Click(object sender, RoutedEventArgs e)
     {
         // The file is optional, so if it is missing GetRequiredSection throws.
-        IConfigurationRoot configuration = new ConfigurationBuilder().AddJsonFile("appsettings_origin.json", true, true).Build();
+        IConfigurationRoot configuration = new ConfigurationBuilder().AddJsonFile("appsettings_origin.json", true, false).Build();
         var hooksConfigs = configuration.GetRequiredSection("Hooks").Get<Dictionary<string, HooksConfig>>();
         // Only the battery shortcuts are reset; other groups keep their current settings.
         _keyboardHookerOptions.Hooks[BatteryConfigName].Config = hooksConfigs[BatteryConfigName].Config;
