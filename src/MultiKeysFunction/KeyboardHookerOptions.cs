@@ -30,7 +30,7 @@ public class KeyboardHookerOptions
             { "Wifi", typeof(WifiFunctionHandler) },
             { "Microphone", typeof(MicrophoneFunctionHandler) },
             { "Battery", typeof(BatteryFunctionHandler) },
-            { "Airplanemode", typeof(AirplaneModeFunctionHandle) },
+            { "Airplanemode", typeof(AirplaneModeFunctionHandler) },
         };
     }
 }

@@ -9,7 +9,7 @@ namespace MultiKeysFunction.FunctionHandlers;
 /// <summary>
 /// Turns every radio off when any is on, else every radio on.
 /// </summary>
-public class AirplaneModeFunctionHandle : IFunctionHandler, ITransientDependency
+public class AirplaneModeFunctionHandler : IFunctionHandler, ITransientDependency
 {
     public async Task HandleAsync(KeyboardHookerConfig config)
     {
