@@ -12,9 +12,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using Volo.Abp.DependencyInjection;
-using KeyboardHookerConfig = MultiKeysFunction.KeyboardHookerConfig;
 using WindowsApplication = System.Windows.Forms.Application;
-using WindowsKeys = System.Windows.Input.Key;
 
 namespace MultiKeysFunction;
 
@@ -83,11 +81,11 @@ public partial class MainWindow : Window
     private void LoadConfig(KeyboardHookerOptions options)
     {
         // 只加载开启的
-        foreach (var (name, config1) in options.Hooks.Where(t => t.Value.IsEnable))
+        foreach (var (name, hooksConfig) in options.Hooks.Where(t => t.Value.IsEnable))
         {
-            foreach (var config in config1.Config)
+            foreach (var config in hooksConfig.Config)
             {
-                var dh = new KeyboardListenedKey()
+                var listenedKey = new KeyboardListenedKey()
                 {
                     ScanCode = (ushort)config.ScanCode,
                     Alt = config.Alt,
@@ -99,7 +97,7 @@ public partial class MainWindow : Window
 
                 // A new handler is added for every entry, so two entries with the same keys both
                 // fire.
-                KeyboardHooker.AddHandler(new SampleKeyboardEventHandler(dh, args =>
+                KeyboardHooker.AddHandler(new SampleKeyboardEventHandler(listenedKey, args =>
                 {
                     // 获取对应的功能处理器
                     if (LazyServiceProvider.LazyGetRequiredService(options.FunctionHandlerDic[name]) is not IFunctionHandler handler)
@@ -137,7 +135,7 @@ public static class WindowsTaskbarIcon
         WindowsNotifyIcon.Icon = Icon.ExtractAssociatedIcon(WindowsApplication.ExecutablePath);
         WindowsNotifyIcon.LeftClickCommand = new RelayCommand(() =>
         {
-            if (Application.Current.MainWindow.Visibility == System.Windows.Visibility.Hidden)
+            if (Application.Current.MainWindow.Visibility == Visibility.Hidden)
                 Application.Current.MainWindow.Visibility = Visibility.Visible;
 
             // Activate is called only when restoring from minimized; a hidden or normal window is

@@ -95,10 +95,10 @@ public partial class ChangeBatterySettingView : UserControl
 
     private bool IsShortcutKeyExists(string shortcutKey)
     {
-        foreach (var items in _keyboardHookerOptions.Hooks)
+        foreach (var item in _keyboardHookerOptions.Hooks)
         {
             // Checks every group, including the battery group itself and disabled ones.
-            if (items.Value.Config.Any(t => t.DisplayText == shortcutKey))
+            if (item.Value.Config.Any(t => t.DisplayText == shortcutKey))
                 return true;
         }
         return false;
@@ -144,7 +144,7 @@ public partial class ChangeBatterySettingView : UserControl
 
         // Assumes "Control + Alt + K" style text; OtherKey keeps whatever follows the removed
         // modifier prefixes, "K" here.
-        var split = shortcutKey.Split("+", System.StringSplitOptions.TrimEntries);
+        var split = shortcutKey.Split("+", StringSplitOptions.TrimEntries);
         config.Control = split.Contains("Control");
         config.Alt = split.Contains("Alt");
         config.Shift = split.Contains("Shift");
